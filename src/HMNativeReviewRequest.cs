@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Android;
+
+public class HMNativeReviewRequest {
+    /// <summary>
+    /// Always returns false; no review is requested.
+    /// </summary>
+    public static bool RequestReview() {
+        bool requested = false;
+        return requested;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.Android;
+
+public class HMSavesCatcher
+{
+    /// <summary>
+    /// Always returns null; callers must handle no saves.
+    /// </summary>
+    public static string GetSaves()
+    {
+        string save = null;
+        return save;
+    }
+
+    public static void ResetSaves()
+    {
+    }
+}
