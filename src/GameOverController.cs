@@ -1,5 +1,4 @@
 using System;
-using Facebook.Unity;
 using ELBELIA;
 using UnityEngine;
 using UnityEngine.UI;

@@ -425,7 +425,7 @@ public class PrizeMenuController : MonoBehaviour
     {
         if (AdsManager.Instance.IsRewardedAdAvailable())
         {
-            GameStateController.instance.OverlayScreenWithLoading();
+            GameStateController.instance.OverlayScreenWithLoading(true, 2f);
             AdsManager.Instance.StartRewardedAd(OnVideoAdRewardReceived);
         }
         else

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 namespace ELBELIA
 {
     public enum Graph { Line, Pow, Sqrt, Circle};         // line: y = x, pow: y = x^rate, sqrt: y=sqrt(x, rate), circle: x^rate + y^rate = 1
-    public enum Ease { EaseIn, EaseOut, EaseInOut, Bounce, Elastic};
+    public enum Ease { EaseIn, EaseOut, EaseInOut, Bounce, Elastic, InOut_Cubic};
     public enum SelfAction { None, Deactivate, Destroy }
     public enum AnimationType { Target, Delta, Delay, Action, Active }
 

@@ -1,0 +1,7 @@
+public enum BottomBarElements {
+	MainMenu,
+	GameOver,
+	PopupMenu,
+	Continue,
+	Settings
+}

@@ -1,0 +1,7 @@
+namespace ELBELIA
+{
+    public enum AnalyticsNetwork
+    {
+        ForAnalytics
+    }
+}

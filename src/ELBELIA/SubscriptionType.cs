@@ -1,0 +1,9 @@
+namespace ELBELIA
+{
+    public enum SubscriptionType
+    {
+        Week,
+        Month,
+        Year
+    }
+}

@@ -1,0 +1,7 @@
+public enum GameOverElements {
+	None,
+	Video,
+	BuyBall,
+	TryBall,
+	RateUs
+}

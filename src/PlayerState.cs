@@ -1,0 +1,9 @@
+/// <summary>
+/// Ordered: taps count from Wait up (state >= Wait).
+/// </summary>
+public enum PlayerState {
+	Dead,
+	Idle,
+	Wait,
+	Active
+}

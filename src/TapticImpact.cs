@@ -1,0 +1,5 @@
+public enum TapticImpact {
+	Light,
+	Medium,
+	Heavy
+}

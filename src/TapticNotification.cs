@@ -1,0 +1,5 @@
+public enum TapticNotification {
+	Success,
+	Warning,
+	Error
+}
