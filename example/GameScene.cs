@@ -467,7 +467,10 @@ namespace Example
 			Set(gift, "btnVideo", button);
 			Set(gift, "lblBtnVideo", Label("lblBtnVideo", button.transform, "continueVideo"));
 			Set(gift, "lblNextGiftTime", Label("lblNextGiftTime", g, "nextGiftIn_s", 0f, -300f));
-			return Fill(gift).gameObject;
+			Fill(gift);
+			(video ? (GameObject)Get(gift, "lblNextGiftTime") : button).SetActive(false);
+			((GameObject)Get(gift, "imageTap")).SetActive(false);
+			return go;
 		}
 
 		static GameObject Settings(Transform parent)

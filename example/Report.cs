@@ -27,10 +27,17 @@ namespace Example
 			}
 			MainMenuController menu = Object.FindObjectOfType(typeof(MainMenuController)) as MainMenuController;
 			if (menu != null)
-				text.Append("main menu scenery\n");
+				text.Append("main menu: sky " + Place(menu, "skyTransform") + ", mountains " + Place(menu, "mntnTransform") + ", hills " + Place(menu, "hillTransform")
+					+ ", logo " + (((Transform)Build.Get(menu, "logoTransform")).gameObject.activeInHierarchy ? "shown" : "hidden")
+					+ ", trees " + Engine.AllObjects().Count(go => go.activeInHierarchy && go.GetComponent<MainMenuTreeController>() != null) + "\n");
 			foreach (GameObject root in Engine.AllObjects().Where(go => go.transform.parent == null && go.GetComponent<Canvas>() != null && go.activeInHierarchy))
 				Print(text, root.transform, 0);
 			return text.ToString();
+		}
+
+		static string Place(MainMenuController menu, string field)
+		{
+			return ((Vector2)((Transform)Build.Get(menu, field)).localPosition).ToString();
 		}
 
 		static bool Print(StringBuilder text, Transform t, int depth)
@@ -61,7 +68,7 @@ namespace Example
 				shown += " number " + number.value;
 			if (label != null)
 				shown += " \"" + label.text + "\"";
-			if (image != null && image.enabled && image.sprite != null && go.GetComponent<Button>() == null && image.color.a > 0.01f)
+			if (image != null && image.enabled && image.sprite != null && (go.GetComponent<Button>() == null || image.sprite.name != go.name) && image.color.a > 0.01f)
 				shown += " [" + image.sprite.name + (image.fillAmount < 1f ? string.Format(System.Globalization.CultureInfo.InvariantCulture, " {0:0}%", image.fillAmount * 100f) : "") + "]";
 			if (go.GetComponent<Button>() != null)
 				shown += " (button)";

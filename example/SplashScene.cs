@@ -23,7 +23,7 @@ namespace Example
 			{
 				sprites = Sprites("ball_" + name, 4),
 				broken = Sprite("ball_" + name + "_broken"),
-				iapSuffix = "ball_" + name,
+				iapSuffix = name,
 				nameKey = "ball_" + name,
 				free = i < 4,
 				premium = i >= 6,

@@ -87,7 +87,7 @@ namespace UnityStandIn
 		/// static, readonly or a delegate. The engine's own components keep all their state.</summary>
 		static bool Serialized(FieldInfo field, bool engineField)
 		{
-			if (field.IsNotSerialized || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType))
+			if (field.IsDefined(typeof(NonSerializedAttribute), false) || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType))
 				return false;
 			return engineField || field.IsPublic || field.IsDefined(typeof(SerializeField), false);
 		}
@@ -120,7 +120,7 @@ namespace UnityStandIn
 					copy.Add(Copy(item, map));
 				return copy;
 			}
-			if (type.IsSerializable)
+			if (type.IsDefined(typeof(SerializableAttribute), false))
 			{
 				object copy = RuntimeHelpers.GetUninitializedObject(type);
 				CopyFields(value, copy, map);

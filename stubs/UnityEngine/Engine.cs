@@ -129,7 +129,7 @@ namespace UnityStandIn
 		/// handlers on its object hear it, and the ScrollRect keeps the last speed.</summary>
 		public static void Drag(ScrollRect scrollRect, float dx, float dt)
 		{
-			const int frames = 4;
+			const int frames = 15;
 			PointerEventData data = new PointerEventData(EventSystem.current);
 			GameObject go = scrollRect.gameObject;
 			foreach (IBeginDragHandler h in go.GetComponents<IBeginDragHandler>())
