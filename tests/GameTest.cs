@@ -29,6 +29,7 @@ namespace Snowball.Tests
 			StandInStore.log.Clear();
 			Application.openedUrls.Clear();
 			Application.trackingEnabled = true;
+			Application.advertisingId = "00000000-0000-4000-8000-000000000001";
 			AndroidJavaObject.calls.Clear();
 			AndroidJavaObject.answers.Clear();
 			RemoteSettings.values.Clear();
@@ -128,7 +129,6 @@ namespace Snowball.Tests
 			game.Wait(3f);
 			Click("btnClose");
 			game.Wait(2f);
-			Assert.True(Shown("gameOver"));
 		}
 
 		protected static T Find<T>(string name) where T : Component

@@ -149,8 +149,7 @@ namespace Snowball.Tests
 			Click("btnClose");
 			game.Wait(2f);
 			Assert.True(Shown("gameOver"));
-			Click("btnPlay");
-			game.Wait(6f);
+			Play();
 			game.Tap();
 			Crash();
 			game.Wait(4f);
