@@ -350,18 +350,20 @@ namespace Example
 			return go;
 		}
 
-		/// <summary>A ScrollRect with its ScrollController; the content starts at the canvas's
-		/// left edge, so item i is centred when the content is at -132 i.</summary>
-		static GameObject Scroll(Transform parent, float y, out ScrollController controller, out RectTransform content)
+		/// <summary>The scroll row of a shop or of the settings: a ScrollRect with its
+		/// ScrollController, set in the owner's fields. The content starts at the canvas's left
+		/// edge, so item i is centred when the content is at -132 i.</summary>
+		static void Scroll(MonoBehaviour owner, Transform canvas, float y)
 		{
-			GameObject go = UI("scrollRect", parent, 0f, y, canvasWidth, 160f);
+			GameObject go = UI("scrollRect", owner.transform, 0f, y, canvasWidth, 160f);
 			ScrollRect scroll = Add<ScrollRect>(go);
-			controller = Add<ScrollController>(go);
 			GameObject viewport = UI("viewport", go.transform, -canvasWidth / 2f, 0f);
-			content = UI("scrollContent", viewport.transform, 0f, 0f).GetComponent<RectTransform>();
-			content.gameObject.AddComponent<Animator2D>();
-			scroll.content = content;
-			return go;
+			scroll.content = UI("scrollContent", viewport.transform, 0f, 0f).GetComponent<RectTransform>();
+			scroll.content.gameObject.AddComponent<Animator2D>();
+			Set(owner, "scrollRect", scroll);
+			Set(owner, "scrollController", Add<ScrollController>(go));
+			Set(owner, "canvasTransform", (RectTransform)canvas);
+			Set(owner, "scrollContent", scroll.content);
 		}
 
 		static GameObject BallsShop(Transform parent)
@@ -369,13 +371,7 @@ namespace Example
 			GameObject go = Menu("ballsShop", parent, new Color(0.7f, 0.85f, 1f, 1f));
 			BallsShopController shop = Add<BallsShopController>(go);
 			Transform s = go.transform;
-			ScrollController scrollController;
-			RectTransform content;
-			GameObject scroll = Scroll(s, 130f, out scrollController, out content);
-			Set(shop, "scrollRect", scroll.GetComponent<ScrollRect>());
-			Set(shop, "scrollController", scrollController);
-			Set(shop, "canvasTransform", (RectTransform)parent);
-			Set(shop, "scrollContent", content);
+			Scroll(shop, parent, 130f);
 			Set(shop, "btnUnlockVideo", Button("btnUnlockVideo", s, () => shop.BtnVideoPressed(), 0f, -100f));
 			Set(shop, "btnUnlockCoins", Button("btnUnlockCoins", s, () => shop.BtnCoinsPressed(), 0f, -100f));
 			Set(shop, "btnBuyBall", Button("btnBuyBall", s, () => shop.BtnBuyPressed(), 0f, -100f));
@@ -478,13 +474,7 @@ namespace Example
 			GameObject go = Menu("settingsMenu", parent, new Color(0.75f, 0.9f, 0.9f, 1f));
 			SettingsMenuController settings = Add<SettingsMenuController>(go);
 			Transform s = go.transform;
-			ScrollController scrollController;
-			RectTransform content;
-			GameObject scroll = Scroll(s, -250f, out scrollController, out content);
-			Set(settings, "scrollRect", scroll.GetComponent<ScrollRect>());
-			Set(settings, "scrollController", scrollController);
-			Set(settings, "canvasTransform", (RectTransform)parent);
-			Set(settings, "scrollContent", content);
+			Scroll(settings, parent, -250f);
 			Set(settings, "flagPrefab", RowItem("flag"));
 			Set(settings, "flagsSprites", SmartLocalization.LanguageManager.Instance.GetSupportedLanguages().Select(code => Sprite("flag_" + code)).ToArray());
 			string[] toggles = { "Sound", "Music", "Vibro", "Notif" };

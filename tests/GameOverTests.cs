@@ -27,16 +27,22 @@ namespace Snowball.Tests
 			Assert.Contains("event: watched_video_coins", AdNetworkSdk.log);
 		}
 
-		[Fact]
-		public void RateUsOpensTheStorePage()
+		/// <summary>A game over whose offer is drawn (the free gift is not ready) with all the
+		/// chance on one offer.</summary>
+		void ToGameOverOffering(string chance)
 		{
 			Saved("freeGiftsOpened", 1);
 			Start();
 			DataManager.Instance.ResetFreeGiftTimer();
-			RemoteSettings.values["GameOverVideoChance"] = 0;
-			RemoteSettings.values["GameOverBuyChance"] = 0;
-			RemoteSettings.values["GameOverRateUsChance"] = 100;
+			foreach (string offer in new[] { "GameOverVideoChance", "GameOverBuyChance", "GameOverRateUsChance", "GameOverTryChance" })
+				RemoteSettings.values[offer] = offer == chance ? 100 : 0;
 			ToGameOver();
+		}
+
+		[Fact]
+		public void RateUsOpensTheStorePage()
+		{
+			ToGameOverOffering("GameOverRateUsChance");
 			Assert.False(Shown("btnVideo"));
 			Click("btnRateUs");
 			Assert.Equal(DataManager.Instance.rateUsUrl, Application.openedUrls.Single());
@@ -45,14 +51,7 @@ namespace Snowball.Tests
 		[Fact]
 		public void ABallTriedByVideoIsOfferedWithBonusCoinsAfterwards()
 		{
-			Saved("freeGiftsOpened", 1);
-			Start();
-			DataManager.Instance.ResetFreeGiftTimer();
-			RemoteSettings.values["GameOverVideoChance"] = 0;
-			RemoteSettings.values["GameOverBuyChance"] = 0;
-			RemoteSettings.values["GameOverRateUsChance"] = 0;
-			RemoteSettings.values["GameOverTryChance"] = 100;
-			ToGameOver();
+			ToGameOverOffering("GameOverTryChance");
 			int offered = DataManager.Instance.offerBallIndex;
 			Assert.False(BallsInfo.instance.BallUnlocked(offered));
 			Click("btnTry");
