@@ -47,7 +47,7 @@ namespace Example
 		{
 			Button button = Find<Button>(name);
 			Image image = button != null ? button.GetComponent<Image>() : null;
-			if (button == null || !button.interactable || (image != null && !image.raycastTarget))
+			if (button == null || (image != null && !image.raycastTarget))
 				return false;
 			Engine.Click(button);
 			Engine.Step(FrameTime);

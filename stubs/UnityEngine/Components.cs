@@ -21,7 +21,6 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Rect rect { get; private set; }
-		public Texture2D texture { get; private set; }
 
 		Sprite()
 		{
@@ -30,7 +29,7 @@ namespace UnityEngine
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect };
+			return new Sprite { rect = rect };
 		}
 	}
 
@@ -51,14 +50,6 @@ namespace UnityEngine
 
 	public class Font : Object
 	{
-		public Font()
-		{
-		}
-
-		public Font(string name)
-		{
-			this.name = name;
-		}
 	}
 
 	public class Renderer : Component

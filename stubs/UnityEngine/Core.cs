@@ -168,18 +168,6 @@ namespace UnityEngine
 			return Values.ContainsKey(key);
 		}
 
-		public static void DeleteKey(string key)
-		{
-			Values.Remove(key);
-			Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
-
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			JsonElement value;

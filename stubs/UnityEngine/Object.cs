@@ -242,11 +242,6 @@ namespace UnityEngine
 			Engine.Resume(this, coroutine);
 			return coroutine;
 		}
-
-		public void StopAllCoroutines()
-		{
-			coroutines.Clear();
-		}
 	}
 
 	/// <summary>

@@ -11,13 +11,11 @@ namespace UnityEngine
 {
 	public class Rigidbody2D : Component
 	{
-		public bool isKinematic = true;
 	}
 
 	public abstract class Collider2D : Behaviour
 	{
 		public Vector2 offset;
-		public bool isTrigger = true;
 
 		public Rigidbody2D attachedRigidbody
 		{
@@ -113,7 +111,6 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Vector2 point { get; internal set; }
 	}
 
 	public static class Physics2D
@@ -125,7 +122,7 @@ namespace UnityEngine
 		{
 			foreach (Collider2D c in Colliders())
 				if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.Contains(origin))
-					return new RaycastHit2D { collider = c, point = origin };
+					return new RaycastHit2D { collider = c };
 			return new RaycastHit2D();
 		}
 

@@ -72,7 +72,6 @@ namespace UnityEngine.UI
 
 	public class Button : MonoBehaviour
 	{
-		public bool interactable = true;
 		public Events.UnityEvent onClick = new Events.UnityEvent();
 	}
 
