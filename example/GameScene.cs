@@ -3,13 +3,13 @@
 // on their layers (water 4, trees and hills 9, bears 10, coins 11, crystals 12); each button's
 // onClick is wired to its handler and the button is named as the field that holds it.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using ELBELIA;
 using static Example.Build;
-using Object = UnityEngine.Object;
 
 namespace Example
 {
@@ -18,6 +18,7 @@ namespace Example
 		const float canvasWidth = 750f;
 		const float canvasHeight = 1334f;
 
+		static List<string> languages;
 		static Transform prefabs;
 		static GameObject background;
 		static GameObject digit;
@@ -25,7 +26,7 @@ namespace Example
 
 		public static void Build()
 		{
-			int languages = SmartLocalization.LanguageManager.Instance.GetSupportedLanguages().Count;
+			languages = SmartLocalization.LanguageManager.Instance.GetSupportedLanguages();
 
 			GameObject cameraObject = World("Main Camera");
 			cameraObject.transform.position = Vector3.back * 10f;
@@ -55,7 +56,7 @@ namespace Example
 			Set(gameplay, "particles", particles);
 			GameObject lblRecord = Drawn("lblRecord", prefabs);
 			Add<Animator2D>(lblRecord);
-			Set(Add<LblRecordController>(lblRecord), "sprites", Sprites("lblRecord", languages));
+			Set(Add<LblRecordController>(lblRecord), "sprites", Sprites("lblRecord", languages.Count));
 			Set(gameplay, "lblRecordPrefab", lblRecord);
 			GameObject bear = Drawn("bear", prefabs);
 			Add<Rigidbody2D>(bear);
@@ -81,8 +82,7 @@ namespace Example
 			Set(gameplay, "hills", Enumerable.Range(0, 4).Select(i => Obstacle("hill" + i, prefabs, 9, i < 2 ? 1 : 3)).ToArray());
 			Fill(gameplay);
 
-			MainMenu();
-			Canvas();
+			Canvas(MainMenu());
 
 			Add<SoundController>(World("SoundController"));
 			Add<MusicController>(World("MusicController"));
@@ -165,7 +165,7 @@ namespace Example
 			return go;
 		}
 
-		static void MainMenu()
+		static GameObject MainMenu()
 		{
 			GameObject menu = World("mainMenu");
 			Add<Animator2D>(menu);
@@ -176,9 +176,10 @@ namespace Example
 			Set(Add<MainMenuTreeController>(tree), "sprites", Sprites("menuTree", 3));
 			Set(controller, "treePrefab", tree);
 			Fill(controller);
+			return menu;
 		}
 
-		static void Canvas()
+		static void Canvas(GameObject mainMenu)
 		{
 			GameObject canvas = UI("Canvas", null, 0f, 0f, canvasWidth, canvasHeight);
 			Add<Canvas>(canvas);
@@ -202,7 +203,7 @@ namespace Example
 			Set(state, "bottomBar", BottomBar(c));
 			Set(state, "overlay", Image("overlay", c, 0f, 0f, canvasWidth, canvasHeight));
 			Set(state, "overlayLoading", Image("overlayLoading", c, 0f, 0f, 120f, 120f));
-			Set(state, "mainMenu", Object.FindObjectOfType(typeof(MainMenuController)) is Component m ? m.gameObject : null);
+			Set(state, "mainMenu", mainMenu);
 			foreach (GameObject menu in new[] { "gameOver", "ballsShop", "coinsShop", "prizeMenu", "giftMenu", "giftVideoMenu", "settingsMenu", "continueMenu", "aboutMenu" }.Select(f => (GameObject)Get(state, f)))
 				menu.SetActive(false);
 
@@ -333,7 +334,7 @@ namespace Example
 		static GameObject Localized(string name, Transform parent)
 		{
 			GameObject go = Image(name, parent, -100f, 0f);
-			Set(Add<LocalizedImageController>(go), "sprites", Sprites(name, SmartLocalization.LanguageManager.Instance.GetSupportedLanguages().Count));
+			Set(Add<LocalizedImageController>(go), "sprites", Sprites(name, languages.Count));
 			return go;
 		}
 
@@ -476,7 +477,7 @@ namespace Example
 			Transform s = go.transform;
 			Scroll(settings, parent, -250f);
 			Set(settings, "flagPrefab", RowItem("flag"));
-			Set(settings, "flagsSprites", SmartLocalization.LanguageManager.Instance.GetSupportedLanguages().Select(code => Sprite("flag_" + code)).ToArray());
+			Set(settings, "flagsSprites", languages.Select(code => Sprite("flag_" + code)).ToArray());
 			string[] toggles = { "Sound", "Music", "Vibro", "Notif" };
 			for (int i = 0; i < toggles.Length; i++)
 			{

@@ -76,10 +76,9 @@ namespace UnityStandIn
 
 		static void CopyFields(object source, object target, Dictionary<Object, Object> map)
 		{
-			bool engineType = source.GetType().Assembly == typeof(Object).Assembly;
 			for (Type t = source.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (Serialized(field, engineType || t.Assembly == typeof(Object).Assembly))
+					if (Serialized(field, t.Assembly == typeof(Object).Assembly))
 						field.SetValue(target, Copy(field.GetValue(source), map));
 		}
 

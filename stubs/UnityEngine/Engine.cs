@@ -93,7 +93,7 @@ namespace UnityStandIn
 					StartOnce(b);
 					Send(b, "Update");
 				}
-			foreach (MonoBehaviour b in behaviours)
+			foreach (MonoBehaviour b in behaviours.Where(b => b.coroutines.Count > 0))
 				foreach (Coroutine c in b.coroutines.ToList())
 					if (Live(b) && c.Ready && b.coroutines.Contains(c))
 						Resume(b, c);
