@@ -135,18 +135,16 @@ namespace Example
 			return go;
 		}
 
-		/// <summary>A tree, hill or special hill: one part, or a wide group of three, each drawn
-		/// and with a collider on the layer.</summary>
+		/// <summary>A tree, hill or special hill: one part, or a wide group of three, each drawn,
+		/// with one collider on the layer across its width.</summary>
 		public static GameObject Obstacle(string name, Transform parent, int layer, int parts)
 		{
 			GameObject go = World(name, parent);
+			go.layer = layer;
 			Add<ObjectController>(go);
+			Add<BoxCollider2D>(go).size = new Vector2(0.5f + (parts - 1) * 0.6f, 0.5f);
 			for (int i = 0; i < parts; i++)
-			{
-				GameObject part = Drawn(name + "_part" + i, go.transform, (i - (parts - 1) * 0.5f) * 0.6f, 0f);
-				part.layer = layer;
-				Add<BoxCollider2D>(part).size = new Vector2(0.5f, 0.5f);
-			}
+				Drawn(name + "_part" + i, go.transform, (i - (parts - 1) * 0.5f) * 0.6f, 0f);
 			return go;
 		}
 
@@ -467,6 +465,7 @@ namespace Example
 			Fill(gift);
 			(video ? (GameObject)Get(gift, "lblNextGiftTime") : button).SetActive(false);
 			((GameObject)Get(gift, "imageTap")).SetActive(false);
+			((GameObject)Get(gift, "ballObject")).SetActive(false);
 			return go;
 		}
 

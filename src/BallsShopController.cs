@@ -417,6 +417,8 @@ public class BallsShopController : MonoBehaviour
 			UpdateBackgroundAndBallsColor(backgroundIndex);
 			SelectBallWithIndex(ballIndex);
 		}
+
+		UpdateLblUnlockedBalls();
 	}
 
 	public void UpdateContentWithActiveBall(int activeBallIndex)

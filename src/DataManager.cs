@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Android;
 using UnityEngine.Purchasing;
 using SmartLocalization;
 using ELBELIA;
@@ -359,6 +360,7 @@ public class DataManager : HMSingleton<DataManager> {
 
 	public void RegisterForNotifications() {
 		notificationsOn = true;
+		Permission.RequestUserPermission("android.permission.POST_NOTIFICATIONS");
 	}
 	#endregion
 

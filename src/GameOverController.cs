@@ -355,6 +355,17 @@ public class GameOverController : MonoBehaviour
         // This must be read before UpdateActiveButtons, which writes it into the video labels.
         videoAdReward = RSettings.GetInt("VideoAdReward");
 
+        // The reward, gift and ad flags are only reset in animated mode, before the buttons read
+        // them. A non-animated redisplay therefore keeps any reward already earned and does not
+        // repeat the ads.
+        if (animated)
+        {
+            useNative = RSettings.GetBool("RateUsNative");
+            videoGiftProcessed = false;
+            adsProcessed = false;
+            videoAdRewardEarned = false;
+        }
+
         UpdateActiveButtons(elements);
 
         iconBtnRateUs.GetComponent<Animator2D>().StopAllAnimations().SetScale(1);
@@ -362,15 +373,8 @@ public class GameOverController : MonoBehaviour
         iconBtnGift.GetComponent<Animator2D>().StopAllAnimations().SetScale(1);
         iconBtnPrize.GetComponent<Animator2D>().StopAllAnimations().SetScale(1);
 
-        // The reward, gift and ad flags are only reset in animated mode. A non-animated redisplay
-        // therefore keeps any reward already earned and does not repeat the ads.
         if (animated)
         {
-            useNative = RSettings.GetBool("RateUsNative");
-            videoGiftProcessed = false;
-            adsProcessed = false;
-            videoAdRewardEarned = false;
-
             btnVideo.GetComponent<Image>().raycastTarget = true;
 
             mainBackground.SetActive(false);

@@ -521,10 +521,13 @@ public class GameStateController : MonoBehaviour
         {
             _overlayTimeout = 0f;
 
-            overlay.GetComponent<Animator2D>().StopAllAnimations().StartAnimation(false).FadeTo(Color.clear, 0.3f, Easing.linear).Deactivate(0f);
+            // The overlay and the spinner only fade out if they are showing; an inactive
+            // Animator2D would keep the steps for the next OverlayScreenWithAction.
+            if (overlay.activeSelf)
+            {
+                overlay.GetComponent<Animator2D>().StopAllAnimations().StartAnimation(false).FadeTo(Color.clear, 0.3f, Easing.linear).Deactivate(0f);
+            }
 
-            // The spinner only fades out if it is showing; OverlayScreenWithAction hides it at
-            // once.
             if (overlayLoading.activeSelf)
             {
                 overlayLoading.GetComponent<Animator2D>().StopAllAnimations().StartAnimation(false).FadeTo(colorWhiteTransparent, 0.3f, Easing.linear).Deactivate(0f);

@@ -29,6 +29,7 @@ public class PlayerController : MonoBehaviour
     public Vector3 position = Vector3.zero;
     [HideInInspector] public float shieldValue;
     public int ballIndex;
+    private bool killedByBear;
 
     private SpriteRenderer ballRenderer;
     private SpriteRenderer shieldRenderer;
@@ -472,6 +473,7 @@ public class PlayerController : MonoBehaviour
     private void KillPlayer(int deathType = 0) // 0 - other, 1 - bears, 2 - water
     {
         state = PlayerState.Dead;
+        killedByBear = deathType == 1;
 
         // Also resets the blink colour and animation, so a shielded death does not leave a
         // half-faded shield.
@@ -552,7 +554,7 @@ public class PlayerController : MonoBehaviour
             brokenPosition.x = 2.4f;
         }
 
-        DataManager.Instance.brokenSkinIndex = ballIndex;
+        DataManager.Instance.brokenSkinIndex = killedByBear ? BallsInfo.instance.balls.Length : ballIndex;
         DataManager.Instance.brokenPosition = brokenPosition;
         DataManager.Instance.brokenFlipped = xDirection < 0;
     }

@@ -25,6 +25,8 @@ namespace Snowball.Tests
 			Assert.Equal(300, DataManager.Instance.coinsCount);
 			Assert.Equal("+300 coins", Find<Text>("lblBtnVideo1").text);
 			Assert.Contains("event: watched_video_coins", AdNetworkSdk.log);
+			ToGameOver();
+			Assert.Equal("+300 for a video", Find<Text>("lblBtnVideo0").text);
 		}
 
 		/// <summary>A game over whose offer is drawn (the free gift is not ready) with all the
@@ -92,7 +94,6 @@ namespace Snowball.Tests
 		[Fact]
 		public void TheRecordIsReportedAndTheLeaderboardShown()
 		{
-			Social.signInAllowed = true;
 			UnityEngine.Random.InitState(2);
 			Start();
 			ToGameOver(3f);

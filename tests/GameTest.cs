@@ -33,7 +33,7 @@ namespace Snowball.Tests
 			AndroidJavaObject.calls.Clear();
 			AndroidJavaObject.answers.Clear();
 			RemoteSettings.values.Clear();
-			Social.signInAllowed = false;
+			Social.signInRefused = false;
 			Social.reportedScore = -1;
 			Social.leaderboardShown = 0;
 			UnityEngine.Random.InitState(7);

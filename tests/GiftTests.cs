@@ -68,6 +68,7 @@ namespace Snowball.Tests
 			game.Wait(1.5f);
 			Click("btnClose");
 			Assert.True(DataManager.Instance.notificationsOn);
+			Assert.Contains("Permission.RequestUserPermission(android.permission.POST_NOTIFICATIONS)", AndroidJavaObject.calls);
 		}
 
 		[Fact]

@@ -37,14 +37,16 @@ namespace Snowball.Tests
 		[Fact]
 		public void ATreeOrABearBreaksTheBallAndWaterDrownsIt()
 		{
-			foreach (string method in new[] { "AddTreeOnPosition", "AddBear", "AddBigPool" })
+			foreach (string method in new[] { "AddTreeOnPosition", "AddBigPool", "AddBear" })
 			{
+				UnityEngine.Random.InitState(1);
 				Start();
+				AudioSource.history.Clear();
 				Play();
 				game.Tap();
 				Vector3 ahead = Ball.position + new Vector3(0.6f, 0.3f, 0f);
-				if (method == "AddTreeOnPosition")
-					Place(method, ahead, true);
+				if (method == "AddTreeOnPosition") // a wide group, met where two of its trees stand side by side
+					Place(method, ahead + new Vector3(0f, 0.3f, 0f), false);
 				else if (method == "AddBear")
 					Place(method, ahead);
 				else
@@ -54,8 +56,17 @@ namespace Snowball.Tests
 				}
 				game.Wait(0.5f);
 				Assert.Equal(PlayerState.Dead, Ball.state);
-				Assert.Contains(method == "AddBigPool" ? "waterSound" : "breakSound", AudioSource.history);
+				Assert.Equal(1, AudioSource.history.Count(sound => sound == (method == "AddBigPool" ? "waterSound" : "breakSound")));
+				game.Wait(0.5f);
+				Assert.True(Shown("continueMenu"));
 			}
+			game.Wait(3f);
+			Click("btnClose");
+			game.Wait(2f);
+			DataManager.Instance.brokenPosition = new Vector3(0f, 20f, 0f);
+			Play();
+			game.Tap();
+			Assert.Equal("brokenBear", ((GameObject)Build.Get(GameplayController.instance, "brokenBall")).GetComponent<SpriteRenderer>().sprite.name);
 		}
 	
 		[Fact]
@@ -134,6 +145,19 @@ namespace Snowball.Tests
 			Assert.Contains("event: watched_video_revive", AdNetwork.AdNetworkSdk.log);
 			Assert.False(Shown("continueMenu"));
 			Assert.NotEqual(PlayerState.Dead, Ball.state);
+			game.Wait(4f);
+			game.Tap();
+			Crash();
+			game.Wait(2f);
+			Click("btnCoinsShop");
+			game.Wait(1f);
+			Click("btnClose");
+			game.Wait(1f);
+			Assert.False(Shown("coinsShop"));
+			Assert.True(Shown("gameOver"));
+			Click("btnGift");
+			game.Wait(1f);
+			Assert.True(Shown("giftMenu"));
 		}
 
 		[Fact]

@@ -73,6 +73,7 @@ namespace Snowball.Tests
 			IDFA.OnIDFAChanged += listen;
 			Application.advertisingId = "new-id";
 			game.Focus();
+			game.Focus();
 			game.Wait(3f);
 			Application.trackingEnabled = false;
 			Application.advertisingId = "hidden-id";
@@ -80,12 +81,12 @@ namespace Snowball.Tests
 			IDFA.OnIDFAChanged -= listen;
 			Assert.Equal("new-id", changed);
 			Assert.Equal("new-id", IDFA.Instance.value);
+			Assert.Equal(3, AndroidJavaObject.calls.Count(c => c == "Application.RequestAdvertisingIdentifierAsync()"));
 		}
 
 		[Fact]
 		public void TheDeviceVibratesOnTurnsPickupsAndDeathsAndItsBadgeIsCleared()
 		{
-			AndroidJavaObject.answers["hasVibrator"] = true;
 			Start();
 			Assert.Contains(AndroidJavaObject.calls, c => c.Contains("clearAppIconBadge"));
 			Play();

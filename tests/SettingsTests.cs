@@ -11,6 +11,7 @@ namespace Snowball.Tests
 		[Fact]
 		public void TogglesSwitchSoundMusicVibrationAndNotifications()
 		{
+			AndroidJavaObject.answers["hasVibrator"] = false;
 			Start();
 			Click("btnSettings");
 			game.Wait(1f);
@@ -28,6 +29,10 @@ namespace Snowball.Tests
 			Click("btnSettingsNotif");
 			Assert.True(DataManager.Instance.notificationsOn);
 			Assert.Equal("notif[0]", Find<Image>("btnSettingsNotif").sprite.name);
+			Assert.Equal("Permission.RequestUserPermission(android.permission.POST_NOTIFICATIONS)", AndroidJavaObject.calls.Last());
+			int calls = AndroidJavaObject.calls.Count;
+			Click("btnSettingsNotif");
+			Assert.Equal(calls, AndroidJavaObject.calls.Count);
 		}
 
 		[Fact]

@@ -30,6 +30,7 @@ namespace Snowball.Tests
 			Click("btnUnlockVideo");
 			Assert.True(BallsInfo.instance.BallUnlocked(ball));
 			Assert.Equal(ball, DataManager.Instance.activeBallIndex);
+			Assert.Equal("balls 2/" + BallsInfo.instance.ballsCount, Find<Text>("lblUnlockedBalls").text);
 			while (BallsInfo.instance.balls[ShownBall()].free)
 			{
 				game.Drag("scrollRect", -132f);

@@ -1,5 +1,6 @@
-// Stand-in for Unity's Social API (leaderboard and sign-in service, not rebuilt): sign-in answers
-// "not signed in" unless a test allows it; a reported score and the board are kept and answered.
+// Stand-in for Unity's Social API (leaderboard and sign-in service, not rebuilt): the local user is
+// signed in when the game authenticates, unless a test makes it refuse; a reported score and the
+// board are kept and answered.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -9,8 +10,8 @@ namespace UnityEngine
 	{
 		static readonly LocalUser user = new LocalUser();
 
-		/// <summary>Set by a test: the next Authenticate signs in.</summary>
-		public static bool signInAllowed;
+		/// <summary>Set by a test: the next Authenticate refuses.</summary>
+		public static bool signInRefused;
 		public static long reportedScore = -1;
 		public static string reportedBoard;
 		public static int leaderboardShown;
@@ -42,7 +43,7 @@ namespace UnityEngine
 
 			public void Authenticate(Action<bool> callback)
 			{
-				authenticated = signInAllowed;
+				authenticated = !signInRefused;
 				if (callback != null)
 					callback(authenticated);
 			}

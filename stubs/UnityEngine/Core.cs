@@ -93,8 +93,9 @@ namespace UnityEngine
 	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
 	/// <summary>
-	/// Runs as an Android player. OpenURL keeps the addresses; the advertising id answers through
-	/// the callback with advertisingId and trackingEnabled, which a test may change.
+	/// Runs as an Android player. OpenURL keeps the addresses; the advertising id request is kept
+	/// with the device calls and answers through the callback with advertisingId and
+	/// trackingEnabled, which a test may change.
 	/// </summary>
 	public static class Application
 	{
@@ -117,6 +118,7 @@ namespace UnityEngine
 
 		public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
 		{
+			AndroidJavaObject.calls.Add("Application.RequestAdvertisingIdentifierAsync()");
 			delegateMethod(advertisingId, trackingEnabled, string.Empty);
 			return true;
 		}

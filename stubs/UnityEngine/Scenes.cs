@@ -1,8 +1,9 @@
 // Stand-in for Unity's scene manager and Android bridge (Unity and the device are not rebuilt).
 // LoadScene takes effect at the end of the frame: every object not kept by DontDestroyOnLoad is
-// destroyed and the host builds the scene. AndroidJavaClass / AndroidJavaObject keep each call in
-// `calls` and answer the default of the asked type (a stand-in object for AndroidJavaObject), or
-// the answer a test put in `answers` for that method.
+// destroyed and the host builds the scene. AndroidJavaClass / AndroidJavaObject stand for a phone
+// with a vibrator: they keep each call in `calls` and answer the answer a test put in `answers` for
+// that method, else true for hasVibrator, else the default of the asked type (a stand-in object
+// for AndroidJavaObject). Permission requests are kept in `calls` too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,6 +74,8 @@ namespace UnityEngine
 			object answer;
 			if (answers.TryGetValue(member, out answer))
 				return (T)answer;
+			if (member == "hasVibrator")
+				return (T)(object)true;
 			if (typeof(T) == typeof(AndroidJavaObject))
 				return (T)(object)new AndroidJavaObject(className + "." + member + "()", null);
 			return default(T);
@@ -94,9 +97,12 @@ namespace UnityEngine
 
 namespace UnityEngine.Android
 {
-	/// <summary>Holds the namespace that the scripts' usings name; nothing in it is used.</summary>
-	internal static class Placeholder
+	public static class Permission
 	{
+		public static void RequestUserPermission(string permission)
+		{
+			AndroidJavaObject.calls.Add("Permission.RequestUserPermission(" + permission + ")");
+		}
 	}
 }
 
