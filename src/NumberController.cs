@@ -23,7 +23,7 @@ public class NumberController : MonoBehaviour {
 
 	void UpdateValue(int tValue) {
 		// Negative values are ignored and keep the current value.
-		if (_value == tValue) {
+		if (_value == tValue && numbers.Count > 0) {
 			return;
 		}
 

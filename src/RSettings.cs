@@ -281,7 +281,7 @@ public class RSettings
 				return 0;
 			
 			index = Mathf.Clamp(index, 0, valuesArray.Length - 1);
-			return float.Parse(valuesArray[index]);
+			return float.Parse(valuesArray[index], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		return 0;
 	}

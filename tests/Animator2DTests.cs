@@ -108,6 +108,17 @@ namespace Snowball.Tests
 		}
 
 		[Fact]
+		public void RotateToANegativeAngleTurnsTheShortWay()
+		{
+			Animated().StartAnimation().RotateTo(-90f, 0.5f);
+			Engine.Step(0.125f);
+			Engine.Step(0.125f);
+			Assert.Equal(315f, rect.localEulerAngles.z, 3);
+			Engine.Step(0.25f);
+			Assert.Equal(270f, rect.localEulerAngles.z, 3);
+		}
+
+		[Fact]
 		public void FadeToChangesTheImageColour()
 		{
 			Animator2D animator = Animated(true);

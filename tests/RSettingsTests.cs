@@ -30,6 +30,17 @@ namespace Snowball.Tests
 			Assert.Equal(1.5f, RSettings.GetFloat(RSettings.SaveGameTimeout));
 			Assert.False(RSettings.GetBool(RSettings.RateUsNative));
 			Assert.Equal("https://example.org/", RSettings.GetString(RSettings.FacebookPage));
+			RemoteSettings.values[RSettings.RandomBallWeight] = "0.5 1.25";
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal(1.25f, RSettings.GetFloat(RSettings.RandomBallWeight, 1));
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

@@ -19,6 +19,7 @@ namespace Snowball.Tests
 			Play();
 			Assert.True(Shown("imageTapToPlay"));
 			game.Tap();
+			Assert.Equal("digit0", Assert.Single(Find<NumberController>("scoreValue").numbers).GetComponent<UnityEngine.UI.Image>().sprite.name);
 			Assert.Equal(PlayerState.Active, Ball.state);
 			Assert.Contains("recordLine", OnSlope());
 			Assert.Contains("brokenBall", OnSlope());

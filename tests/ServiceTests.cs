@@ -9,6 +9,22 @@ namespace Snowball.Tests
 {
 	public class ServiceTests : GameTest
 	{
+		class Probe : HMSingleton<Probe>
+		{
+		}
+
+		[Fact]
+		public void ASingletonDestroyedWithItsSceneIsMadeAgainWhenAsked()
+		{
+			GameObject placed = new GameObject("probe");
+			Probe probe = placed.AddComponent<Probe>();
+			Assert.Same(probe, Probe.Instance);
+			Object.Destroy(placed);
+			UnityStandIn.Engine.Step(Example.Game.FrameTime);
+			Assert.NotNull(Probe.Instance);
+			Assert.NotSame(probe, Probe.Instance);
+		}
+
 		[Fact]
 		public void RemoteSettingsTuneTheGame()
 		{

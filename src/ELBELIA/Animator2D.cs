@@ -37,9 +37,8 @@ namespace ELBELIA
         List<Animation2DThread> animationsThreads = new List<Animation2DThread>();
 
         /// <summary>
-        /// Static easing helpers used only by ProgressFactorWithTime; In and Out here are mirrored
-        /// relative to the instance helpers in Animation2D, so the two can give different curves
-        /// for the same Easing.
+        /// Static easing helpers used only by ProgressFactorWithTime; In and Out give the same
+        /// curves as the instance helpers in Animation2D.
         /// </summary>
         static float FactorEaseInOut(float factor, float rate, Graph graph)
         {
@@ -48,18 +47,18 @@ namespace ELBELIA
             if (factor < 0.5f)
             {
                 factor *= 2;
-                return FactorEaseOut(factor, rate, graph) * 0.5f;
+                return FactorEaseIn(factor, rate, graph) * 0.5f;
             }
             else
             {
                 // Second half maps 0.5..1 to 0..1 and lifts the result into 0.5..1, so the curve
                 // is continuous at 0.5.
                 factor = factor * 2f - 1f;
-                return (FactorEaseIn(factor, rate, graph) + 1) * 0.5f;
+                return (FactorEaseOut(factor, rate, graph) + 1) * 0.5f;
             }
         }
 
-        static float FactorEaseOut(float factor, float rate, Graph graph)
+        static float FactorEaseIn(float factor, float rate, Graph graph)
         {
             switch (graph)
             {
@@ -76,7 +75,7 @@ namespace ELBELIA
             return factor;
         }
 
-        static float FactorEaseIn(float factor, float rate, Graph graph)
+        static float FactorEaseOut(float factor, float rate, Graph graph)
         {
             switch (graph)
             {
@@ -245,7 +244,9 @@ namespace ELBELIA
             color[2] = mainColor.b;
             color[3] = mainColor.a;
 
-            rotation[0] = transform.localEulerAngles.z;
+            // The angle reads back in 0..360; taking only the turn since the last frame keeps -90
+            // at -90, not 270, so a step to a negative angle does not spin round.
+            rotation[0] += Mathf.DeltaAngle(rotation[0], transform.localEulerAngles.z);
         }
 
         void WriteObjectData()
@@ -746,8 +747,8 @@ namespace ELBELIA
         }
 
         /// <summary>
-        /// Instance version pairs EaseIn for the first half with EaseOut for the second, the
-        /// opposite order from the static helper.
+        /// Instance version pairs EaseIn for the first half with EaseOut for the second, as the
+        /// static helper does.
         /// </summary>
         float FactorEaseInOut(float factor, float rate, Graph graph)
         {

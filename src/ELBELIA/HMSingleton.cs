@@ -36,7 +36,7 @@ namespace ELBELIA
             }
         }
 
-        void OnDestroy()
+        void OnApplicationQuit()
         {
             applicationIsQuitting = true;
         }

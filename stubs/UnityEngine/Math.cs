@@ -134,6 +134,9 @@ namespace UnityEngine
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
+		/// <summary>The shortest turn from one angle to another, in -180..180 degrees.</summary>
+		public static float DeltaAngle(float current, float target) { float d = Angle(target - current); return d > 180f ? d - 360f : d; }
+		internal static float Angle(float degrees) { return (degrees % 360f + 360f) % 360f; }
 	}
 
 	/// <summary>

@@ -246,7 +246,8 @@ namespace UnityEngine
 
 	/// <summary>
 	/// Position, scale and angles relative to the parent; the world position goes through the
-	/// parents' positions and scales (rotation is left out).
+	/// parents' positions and scales (rotation is left out). Angles read back in 0..360, as Unity
+	/// gives them.
 	/// </summary>
 	public class Transform : Component, IEnumerable
 	{
@@ -284,7 +285,7 @@ namespace UnityEngine
 
 		public Vector3 localEulerAngles
 		{
-			get { return _localEulerAngles; }
+			get { return new Vector3(Mathf.Angle(_localEulerAngles.x), Mathf.Angle(_localEulerAngles.y), Mathf.Angle(_localEulerAngles.z)); }
 			set { _localEulerAngles = value; }
 		}
 
