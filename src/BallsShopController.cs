@@ -142,10 +142,10 @@ public class BallsShopController : MonoBehaviour
 			return;
 		
 		ProcessUnlockBall(videoBallForUnlock);
-		videoBallForUnlock = -1;
 		
 	    ELBELIA.AdsManager.Instance.TrackEvent(AnalyticsKeys.watched_video + AnalyticsKeys._ball, null, ELBELIA.AnalyticsNetwork.ForAnalytics);
-	    string ballName = BallsInfo.instance.balls[activeBallIndex - 1].iapSuffix;
+	    string ballName = BallsInfo.instance.balls[videoBallForUnlock - 1].iapSuffix;
+		videoBallForUnlock = -1;
 		ELBELIA.AdsManager.Instance.TrackEvent(AnalyticsKeys.unlock_ball + ballName + AnalyticsKeys._video, null, ELBELIA.AnalyticsNetwork.ForAnalytics);
 	}
 

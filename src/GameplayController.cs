@@ -689,7 +689,7 @@ public class GameplayController : MonoBehaviour
             randomIndex -= 2;
             if (randomIndex < 0)
             {
-                randomIndex = 7;
+                randomIndex = singleOnly ? 5 : 7;
             }
         }
         prevHillIndex = randomIndex;

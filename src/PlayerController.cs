@@ -406,6 +406,9 @@ public class PlayerController : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
+        if (state == PlayerState.Dead)
+            return;
+
         switch (other.gameObject.layer)
         {
             // Water kills even through the shield.

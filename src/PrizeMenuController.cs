@@ -274,6 +274,7 @@ public class PrizeMenuController : MonoBehaviour
 
     void ResetPositions()
     {
+        gameState = PrizeGameState.ReadyToPlay;
         activeBallSprites = null;
         prize2ImageBall.GetComponent<Animator2D>().StopAllAnimations().SetPosition(Vector2.up * 72).Activate(false);
         prize1NumberSmall.SetActive(true);

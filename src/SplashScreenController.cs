@@ -74,11 +74,11 @@ public class SplashScreenController : MonoBehaviour
             UpdateLogoOpacity(logoAnimationTimer / animationTime);
         }
 
-        Progress timestamp = Time.time;
+        Progress timestamp = Time.realtimeSinceStartup;
 
         DataManager.Instance.InitDataOnSplash();
 
-        Progress deltaTime = Time.time - timestamp;
+        Progress deltaTime = Time.realtimeSinceStartup - timestamp;
 
         if (deltaTime < logoMinTime)
         {

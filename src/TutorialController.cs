@@ -69,6 +69,7 @@ public class TutorialController : MonoBehaviour {
         {
             EnableButtons();
             
+            btnBalls.SetActive(!tapOnly);
             btnBalls.GetComponent<RectTransform>().anchoredPosition = btnBallsPosition;
             // Resets alpha to full in case an earlier animated Hide left the prompt faded out.
             imageTapToPlay.GetComponent<UnityEngine.UI.Image>().color = Color.white;

@@ -37,13 +37,13 @@ namespace ELBELIA
         {
             // Requests within 3 s of the last one are skipped, so Initialize and a focus event
             // firing close together make only one request.
-            if (timestamp >= 0f && Time.time - timestamp < 3f)
+            if (timestamp >= 0f && Time.realtimeSinceStartup - timestamp < 3f)
             {
                 Log.White("IDFA: FetchIDFA: already fetched a moment ago");
                 return;
             }
 
-            timestamp = Time.time;
+            timestamp = Time.realtimeSinceStartup;
 
             Log.White("IDFA: FetchIDFA: RequestAdvertisingIdentifierAsync: prevValue:"+_idfa);
             Application.RequestAdvertisingIdentifierAsync(

@@ -13,6 +13,9 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
+		/// <summary>The host's clock: frames run at a fixed step and the work within a frame takes no
+		/// time, so it reads as `time` (nothing here changes the time scale).</summary>
+		public static float realtimeSinceStartup { get { return time; } }
 		public static int frameCount { get; internal set; }
 	}
 
