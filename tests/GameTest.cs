@@ -64,10 +64,6 @@ namespace Snowball.Tests
 		protected Game Start(bool toMainMenu = true)
 		{
 			Engine.Reset();
-			foreach (Type type in typeof(DataManager).Assembly.GetTypes())
-				for (Type t = type.BaseType; t != null; t = t.BaseType)
-					if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(ELBELIA.HMSingleton<>))
-						t.GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			foreach (FieldInfo field in typeof(ELBELIA.Purchaser).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
 				field.SetValue(null, null);
 			game = new Game(dataPath);
