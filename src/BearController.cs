@@ -86,7 +86,7 @@ public class BearController : MonoBehaviour
             GameplayController.instance.AddBearStepsOnPosition(new Vector3(position.x - xDirection * 0.1f, position.y - 0.2f, 0), spriteRenderer.flipX);
         }
         
-        // Removed once it is more than 8 units above the player, that is, scrolled well off
+        // Removed once the player is more than 8 units past it, that is, scrolled well off
         // screen.
         if (PlayerController.instance.transform.position.y - position.y > 8)
         {

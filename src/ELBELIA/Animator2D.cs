@@ -544,8 +544,8 @@ namespace ELBELIA
 
         public Animation2DThread FadeTo(float alpha, float animationTime = Animator2D.DEFAULT_ANIMATION_TIME, Easing easing = new Easing())
         {
-            // RGB comes from the buffer at the time the step is built, not when it runs.
-            float[] targetAlpha = new float[] { t_color[0], t_color[1], t_color[2], alpha };
+            // NaN targets leave RGB as it is when the step runs, so an earlier colour step holds.
+            float[] targetAlpha = new float[] { float.NaN, float.NaN, float.NaN, alpha };
             Animation2D newAnimation = Animation2D.AnimationTo(t_color, targetAlpha, animationTime, easing);
             AddAnimation(newAnimation);
             return this;
@@ -693,12 +693,15 @@ namespace ELBELIA
                     if (factor == 1 || prevFactor == 1)
                     {
                         for (int i = 0; i < currentValues.Length; i++)
-                            currentValues[i] = targetValues[i];
+                            if (!float.IsNaN(targetValues[i]))
+                                currentValues[i] = targetValues[i];
                     }
                     else
                     {
                         for (int i = 0; i < currentValues.Length; i++)
                         {
+                            if (float.IsNaN(targetValues[i]))
+                                continue;
                             // Rescales the remaining distance so values other code changed
                             // mid-step still end on target: at prevFactor 0.5 with 10 left,
                             // animDelta is 20 and factor 0.75 adds 5.
