@@ -30,8 +30,7 @@ public class BearController : MonoBehaviour
         {
             position.x -= 0.2f * xDirection;
             position.y += 0.1f;
-            var offset = 1f * i;
-            GameplayController.instance.AddBearStepsOnPosition(position, spriteRenderer.flipX, offset);
+            GameplayController.instance.AddBearStepsOnPosition(position, spriteRenderer.flipX, i);
         }
     }
 

@@ -10,9 +10,7 @@ public class HMDeviceInfo : MonoBehaviour
     {
         get
         {
-            float scale = 1;
-            scale = deviceInfo.CallStatic<float>("screenScaleFactor");
-            return scale;
+            return deviceInfo.CallStatic<float>("screenScaleFactor");
         }
     }
 

@@ -6,7 +6,6 @@ public class HMNativeReviewRequest {
     /// Always returns false; no review is requested.
     /// </summary>
     public static bool RequestReview() {
-        bool requested = false;
-        return requested;
+        return false;
     }
 }

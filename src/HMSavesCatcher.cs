@@ -8,8 +8,7 @@ public class HMSavesCatcher
     /// </summary>
     public static string GetSaves()
     {
-        string save = null;
-        return save;
+        return null;
     }
 
     public static void ResetSaves()

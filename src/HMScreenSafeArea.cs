@@ -7,7 +7,6 @@ public class HMScreenSafeArea
     /// </summary>
     public static Rect GetScreenSafeRect()
     {
-        Rect safeArea = new Rect(0f, 0f, 1f, 1f);
-        return safeArea;
+        return new Rect(0f, 0f, 1f, 1f);
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Progress = System.Single;
 using UnityEngine.SceneManagement;
 using ELBELIA;
 
@@ -14,10 +13,10 @@ public class SplashScreenController : MonoBehaviour
     private Image[] contentElements;
 
     [SerializeField]
-    private Progress initPurchaserTimeout = 8.0f;
+    private float initPurchaserTimeout = 8.0f;
     
     [SerializeField]
-    private Progress logoMinTime = 2.0f;
+    private float logoMinTime = 2.0f;
 
     void Awake()
     {
@@ -41,7 +40,7 @@ public class SplashScreenController : MonoBehaviour
         StartCoroutine(SplashScreenRoutine());
     }
 
-    void UpdateLogoOpacity(Progress logoOpacity)
+    void UpdateLogoOpacity(float logoOpacity)
     {
         Color col = Color.white;
         col.a = logoOpacity;
@@ -74,11 +73,11 @@ public class SplashScreenController : MonoBehaviour
             UpdateLogoOpacity(logoAnimationTimer / animationTime);
         }
 
-        Progress timestamp = Time.realtimeSinceStartup;
+        float timestamp = Time.realtimeSinceStartup;
 
         DataManager.Instance.InitDataOnSplash();
 
-        Progress deltaTime = Time.realtimeSinceStartup - timestamp;
+        float deltaTime = Time.realtimeSinceStartup - timestamp;
 
         if (deltaTime < logoMinTime)
         {
