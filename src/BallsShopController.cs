@@ -106,7 +106,7 @@ public class BallsShopController : MonoBehaviour
 
 		for (int i = 0; i <= ballsCount; i++)
 		{
-			GameObject ball = Instantiate(ballPrefab, scrollContent) as GameObject;
+			GameObject ball = Instantiate(ballPrefab, scrollContent);
 			BallShopInfo ballInfo = ball.GetComponent<BallShopInfo>();
 			ballInfo.rTransform.anchoredPosition = new Vector2 (firstBallOffsetX + i * 132, 130);
 			ballInfo.rTransform.localScale = Vector3.one;

@@ -156,29 +156,29 @@ public class GameOverController : MonoBehaviour
         {
             for (int j = -3; j <= 3; j++)
             {
-                GameObject gameObject = Instantiate(backgroundPartPrefab);
+                GameObject tile = Instantiate(backgroundPartPrefab);
 
-                RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
+                RectTransform rectTransform = tile.GetComponent<RectTransform>();
                 rectTransform.SetParent(background.transform);
                 // For example, i = -2 and j = 3 place a tile at (-512, 768).
                 rectTransform.anchoredPosition = new Vector2(i * 256, j * 256);
                 rectTransform.localScale = Vector2.one;
                 // Tiles stay inactive until AnimateSnow calls Animate on each one, which
                 // reactivates it.
-                gameObject.SetActive(false);
+                tile.SetActive(false);
             }
         }
         for (int i = -2; i <= 1; i++)
         {
             for (int j = -3; j <= 2; j++)
             {
-                GameObject gameObject = Instantiate(backgroundPartPrefab);
+                GameObject tile = Instantiate(backgroundPartPrefab);
 
-                RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
+                RectTransform rectTransform = tile.GetComponent<RectTransform>();
                 rectTransform.SetParent(background.transform);
                 rectTransform.anchoredPosition = new Vector2(128 + i * 256, 128 + j * 256);
                 rectTransform.localScale = Vector2.one;
-                gameObject.SetActive(false);
+                tile.SetActive(false);
             }
         }
     }
@@ -227,7 +227,7 @@ public class GameOverController : MonoBehaviour
                     .MoveTo(btnVideoPosition, 0.2f)
                     .PerformAction(ShowVideoCoinsBang);
 
-                HMSingleton<AdsManager>.Instance.TrackEvent(AnalyticsKeys.watched_video + AnalyticsKeys._coins);
+                AdsManager.Instance.TrackEvent(AnalyticsKeys.watched_video + AnalyticsKeys._coins);
             }
             else if (placeId.Equals("p_try_for_free"))
             {
@@ -236,7 +236,7 @@ public class GameOverController : MonoBehaviour
                 DataManager.Instance.offerBallCounter = RSettings.GetInt("TryBallCount") + 1;
                 GameStateController.instance.BtnPlayPressed();
 
-                HMSingleton<AdsManager>.Instance.TrackEvent(
+                AdsManager.Instance.TrackEvent(
                     AnalyticsKeys.watched_video + AnalyticsKeys._try_ball
                 );
             }
@@ -422,7 +422,7 @@ public class GameOverController : MonoBehaviour
                 .PerformAction(ShowUI);
 
             if (DataManager.Instance.bannerAndPopupAdsAvailable)
-                HMSingleton<AdsManager>.Instance.StartAdAtPlace("p_banner");
+                AdsManager.Instance.StartAdAtPlace("p_banner");
         }
         else
         {
@@ -491,7 +491,7 @@ public class GameOverController : MonoBehaviour
         btnVideo.SetActive(
             menuElements == GameOverElements.Video
                 && (
-                    videoAdRewardEarned || HMSingleton<AdsManager>.Instance.IsRewardedAdAvailable(null)
+                    videoAdRewardEarned || AdsManager.Instance.IsRewardedAdAvailable(null)
                 )
         );
 
@@ -550,15 +550,15 @@ public class GameOverController : MonoBehaviour
             // The prize is available if an ad can pay for it or the player has enough coins.
             // Otherwise the label shows the coins still missing, for example a cost of 50 with 30
             // coins shows 20.
-            bool toggle =
-                HMSingleton<AdsManager>.Instance.IsRewardedAdAvailable(null)
+            bool prizeAvailable =
+                AdsManager.Instance.IsRewardedAdAvailable(null)
                 || DataManager.Instance.coinsCount >= miniGameCost;
 
-            iconBtnPrize.SetActive(toggle);
-            lblBtnPrize[0].SetActive(toggle);
-            lblBtnPrize[1].SetActive(!toggle);
+            iconBtnPrize.SetActive(prizeAvailable);
+            lblBtnPrize[0].SetActive(prizeAvailable);
+            lblBtnPrize[1].SetActive(!prizeAvailable);
 
-            if (!toggle)
+            if (!prizeAvailable)
                 lblBtnPrize[1].GetComponent<LabelController>().parameters = new object[]
                 {
                     miniGameCost - DataManager.Instance.coinsCount
@@ -911,22 +911,22 @@ public class GameOverController : MonoBehaviour
             adsProcessed = true;
 
             if (DataManager.Instance.bannerAndPopupAdsAvailable)
-                HMSingleton<AdsManager>.Instance.StartAdAtPlace("p_corner_game_over");
+                AdsManager.Instance.StartAdAtPlace("p_corner_game_over");
 
             // Tries the alert first. Only if no alert starts and ads are allowed does it try the
             // game-over interstitial, and it falls back to a banner if a rewarded video was viewed
             // or the interstitial did not start.
             if (
-                !HMSingleton<AdsManager>.Instance.StartAdAtPlace("p_alert")
+                !AdsManager.Instance.StartAdAtPlace("p_alert")
                 && DataManager.Instance.bannerAndPopupAdsAvailable
             )
             {
                 if (
                     DataManager.Instance.rewardedVideoViewed
-                    || !HMSingleton<AdsManager>.Instance.StartAdAtPlace("p_game_over")
+                    || !AdsManager.Instance.StartAdAtPlace("p_game_over")
                 )
                 {
-                    HMSingleton<AdsManager>.Instance.StartAdAtPlace("p_banner");
+                    AdsManager.Instance.StartAdAtPlace("p_banner");
                 }
             }
         }
@@ -1003,11 +1003,11 @@ public class GameOverController : MonoBehaviour
 
     public void BtnTryPressed()
     {
-        if (HMSingleton<AdsManager>.Instance.IsRewardedAdAvailable("p_try_for_free"))
+        if (AdsManager.Instance.IsRewardedAdAvailable("p_try_for_free"))
         {
             GameStateController.instance.OverlayScreenWithLoading(true, 2f);
 
-            HMSingleton<AdsManager>.Instance.StartRewardedAd(
+            AdsManager.Instance.StartRewardedAd(
                 "p_try_for_free",
                 OnVideoAdRewardReceived
             );
@@ -1027,11 +1027,11 @@ public class GameOverController : MonoBehaviour
     {
         if (!videoAdRewardEarned)
         {
-            if (HMSingleton<AdsManager>.Instance.IsRewardedAdAvailable(null))
+            if (AdsManager.Instance.IsRewardedAdAvailable(null))
             {
                 GameStateController.instance.OverlayScreenWithLoading(true, 2f);
 
-                HMSingleton<AdsManager>.Instance.StartRewardedAd(OnVideoAdRewardReceived);
+                AdsManager.Instance.StartRewardedAd(OnVideoAdRewardReceived);
             }
             else
             {

@@ -295,7 +295,7 @@ public class GameStateController : MonoBehaviour
 
             // The try offer also needs a rewarded ad ready for that placement; otherwise its
             // weight drops to 0.
-            int cTry = ballIndex > 0 && ELBELIA.HMSingleton<ELBELIA.AdsManager>.Instance.IsRewardedAdAvailable("p_try_for_free") ? RSettings.GetInt("GameOverTryChance") : 0;
+            int cTry = ballIndex > 0 && AdsManager.Instance.IsRewardedAdAvailable("p_try_for_free") ? RSettings.GetInt("GameOverTryChance") : 0;
             cMax += cTry;
             cTry += cBall;
 

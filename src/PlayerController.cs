@@ -193,11 +193,11 @@ public class PlayerController : MonoBehaviour
 
             // For scoreRecord 10 the line sits at (10 + 1) * speed * 2 past the start, less the
             // saved offset.
-            int skinRecord = DataManager.Instance.scoreRecord + 1;
-            if (skinRecord > 1)
+            int recordLineScore = DataManager.Instance.scoreRecord + 1;
+            if (recordLineScore > 1)
             {
-                Vector3 savedRecord = new Vector3(0f, position.y - prevSavedOffset + speed * skinRecord * 2f, 0f);
-                gameplayController.AddRecordLine(savedRecord);
+                Vector3 recordLinePosition = new Vector3(0f, position.y - prevSavedOffset + speed * recordLineScore * 2f, 0f);
+                gameplayController.AddRecordLine(recordLinePosition);
             }
         }
 
@@ -514,7 +514,7 @@ public class PlayerController : MonoBehaviour
 
                 ball.SetActive(false);
 
-                GameObject water = Instantiate(waterSplash) as GameObject;
+                GameObject water = Instantiate(waterSplash);
                 water.transform.parent = gameObjectsTransform;
                 water.transform.position = shadow.transform.position + new Vector3(xDirection * 0.2f, 0.1f, 0f);
 

@@ -69,12 +69,12 @@ public class PrizeMenuController : MonoBehaviour
         miniGameCost = RSettings.GetInt("MiniGameCost");
         lblBtnPlay.GetComponent<LabelController>().parameters = new object[] { miniGameCost };
         gameObject.SetActive(true);
-        int minc1 = RSettings.GetInt("MiniGameTier1") * DataManager.Instance.coinsMultiplier;
-        prize1NumberSmall.GetComponent<NumberController>().value = minc1;
-        prize1NumberBig.GetComponent<NumberController>().value = minc1;
-        int minc3 = RSettings.GetInt("MiniGameTier2") * DataManager.Instance.coinsMultiplier;;
-        prize3NumberSmall.GetComponent<NumberController>().value = minc3;
-        prize3NumberBig.GetComponent<NumberController>().value = minc3;
+        int tier1Coins = RSettings.GetInt("MiniGameTier1") * DataManager.Instance.coinsMultiplier;
+        prize1NumberSmall.GetComponent<NumberController>().value = tier1Coins;
+        prize1NumberBig.GetComponent<NumberController>().value = tier1Coins;
+        int tier2Coins = RSettings.GetInt("MiniGameTier2") * DataManager.Instance.coinsMultiplier;
+        prize3NumberSmall.GetComponent<NumberController>().value = tier2Coins;
+        prize3NumberBig.GetComponent<NumberController>().value = tier2Coins;
 
         imageThimble1.GetComponent<Animator2D>().StopAllAnimations();
         imageThimble2.GetComponent<Animator2D>().StopAllAnimations();
