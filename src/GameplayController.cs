@@ -172,7 +172,7 @@ public class GameplayController : MonoBehaviour
         gameWasSaved = false;
         // Starting interval between random objects; it shrinks toward MIN_OBJECTS_COOLDOWN as the
         // run goes on.
-        objectsCooldown = 1;
+        objectsCooldown = INIT_OBJECTS_COOLDOWN;
         bearCooldownValue = 5;
         // Starts positive so a bear cannot appear until a couple of single-slot objects have been
         // placed.
@@ -217,7 +217,7 @@ public class GameplayController : MonoBehaviour
         tilesOffsetY = -9;
         while (tilesOffsetY < 9)
         {
-            AdTilesLine();
+            AddTilesLine();
         }
 
         if (animate)
@@ -253,14 +253,14 @@ public class GameplayController : MonoBehaviour
     {
         // A negative setting means unlimited continues; otherwise death ends the game once that
         // many have been used.
-        int savesCount = RSettings.GetInt("SavesCount");
-        if (savesCount >= 0 && this.savesCount >= savesCount)
+        int savesLimit = RSettings.GetInt("SavesCount");
+        if (savesLimit >= 0 && savesCount >= savesLimit)
         {
             FinishGame();
         }
         else
         {
-            this.savesCount++;
+            savesCount++;
             GameStateController.instance.ShowContinueMenu();
         }
     }
@@ -416,30 +416,28 @@ public class GameplayController : MonoBehaviour
             }
             else
             {
-                AdTilesLine();
+                AddTilesLine();
             }
         }
     }
 
     public void UpdateCameraOffset()
     {
+        Vector3 cameraPosition = cameraTransform.position;
+        // The camera only moves forward with the ball, staying at least maxCameraOffsetY ahead of
+        // it; the first time it catches up the game moves from Idle to Wait and shows the
+        // tutorial.
+        if (cameraPosition.y - playerController.position.y < maxCameraOffsetY)
         {
-            Vector3 cameraPosition = cameraTransform.position;
-            // The camera only follows downward, staying at most maxCameraOffsetY above the ball;
-            // the first time it catches up the game moves from Idle to Wait and shows the
-            // tutorial.
-            if (cameraPosition.y - playerController.position.y < maxCameraOffsetY)
+            if (playerController.state == PlayerState.Idle)
             {
-                if (playerController.state == PlayerState.Idle)
-                {
-                    playerController.state = PlayerState.Wait;
-                    GameStateController.instance.ShowTutorial(gameWasSaved);
-                    playerController.TurnPenguin();
-                }
-                
-                cameraPosition.y = playerController.position.y + maxCameraOffsetY;
-                cameraTransform.position = cameraPosition;
+                playerController.state = PlayerState.Wait;
+                GameStateController.instance.ShowTutorial(gameWasSaved);
+                playerController.TurnPenguin();
             }
+            
+            cameraPosition.y = playerController.position.y + maxCameraOffsetY;
+            cameraTransform.position = cameraPosition;
         }
     }
 
@@ -556,10 +554,10 @@ public class GameplayController : MonoBehaviour
     private void AddCoinOnPosition(Vector3 position)
     {
         prevMultiObjects--;
-        GameObject ccoin = Instantiate(coin);
-        ccoin.transform.parent = gameObjectsTransform;
-        ccoin.transform.position = position;
-        SpriteRenderer spriteRenderer = ccoin.transform.GetChild(0).GetComponent<SpriteRenderer>();
+        GameObject newCoin = Instantiate(coin);
+        newCoin.transform.parent = gameObjectsTransform;
+        newCoin.transform.position = position;
+        SpriteRenderer spriteRenderer = newCoin.transform.GetChild(0).GetComponent<SpriteRenderer>();
         spriteRenderer.sortingOrder = (int)(-position.y * 100);
     }
     
@@ -569,10 +567,10 @@ public class GameplayController : MonoBehaviour
         // Each crystal stretches the next crystal wait by 20%: 5, 6, 7.2 seconds and so on.
         crystalCooldown *= 1.2f;
         crystalCooldownValue = crystalCooldown;
-        GameObject ccoin = Instantiate(shield);
-        ccoin.transform.parent = gameObjectsTransform;
-        ccoin.transform.position = position;
-        SpriteRenderer spriteRenderer = ccoin.transform.GetChild(0).GetComponent<SpriteRenderer>();
+        GameObject crystal = Instantiate(shield);
+        crystal.transform.parent = gameObjectsTransform;
+        crystal.transform.position = position;
+        SpriteRenderer spriteRenderer = crystal.transform.GetChild(0).GetComponent<SpriteRenderer>();
         spriteRenderer.sortingOrder = (int)(-position.y * 100);
     }
 
@@ -799,10 +797,10 @@ public class GameplayController : MonoBehaviour
             AddTexture(i);
         }
 
-        AdTilesLine(poolType ? 2 : 1, poolType ? 1 : 2);
-        AdTilesLine(poolType ? 0 : 1, poolType ? 1 : 0);
-        AdTilesLine(poolType ? 0 : 1, poolType ? 1 : 0);
-        AdTilesLine(poolType ? 3 : 1, poolType ? 1 : 3);
+        AddTilesLine(poolType ? 2 : 1, poolType ? 1 : 2);
+        AddTilesLine(poolType ? 0 : 1, poolType ? 1 : 0);
+        AddTilesLine(poolType ? 0 : 1, poolType ? 1 : 0);
+        AddTilesLine(poolType ? 3 : 1, poolType ? 1 : 3);
         
         // Delays bears by 0.3 s per unit of pool height plus two rows (2.56).
         bearCooldownValue += MIN_OBJECTS_COOLDOWN * (poolObjectHeight + 2.56f);
@@ -826,11 +824,11 @@ public class GameplayController : MonoBehaviour
         {
             AddTexture(i);
         }
-        AdTilesLine(2, 2);
-        // Jumps the row cursor past the pool; together with the AdTilesLine increments the gap
+        AddTilesLine(2, 2);
+        // Jumps the row cursor past the pool; together with the AddTilesLine increments the gap
         // between the top and bottom edge rows equals the pool height.
         tilesOffsetY += poolObjectHeight - 1.28f;
-        AdTilesLine(3, 3);
+        AddTilesLine(3, 3);
         
         bearCooldownValue += MIN_OBJECTS_COOLDOWN * (poolObjectHeight + 2.56f);
     }
@@ -851,7 +849,7 @@ public class GameplayController : MonoBehaviour
     /// <summary>
     /// The row cursor always advances 1.28 per call, even when both sides are 0.
     /// </summary>
-    private void AdTilesLine(int lIndex = 1, int rIndex = 1) //0:ignore, 1:medium, 2:top, 3:bottom
+    private void AddTilesLine(int lIndex = 1, int rIndex = 1) //0:ignore, 1:medium, 2:top, 3:bottom
     {
         if (lIndex > 0)
         {

@@ -211,12 +211,12 @@ public class GiftMenuController : MonoBehaviour {
 	void StartGiftOpenning() {
 		// Set first so repeat touches or ad callbacks cannot open the gift twice.
 		opened = true;
-		Vector2 vetor1 = new Vector2(20, 65);
-		Vector2 vetor2 = new Vector2(-20, 65);
+		Vector2 shakeRight = new Vector2(20, 65);
+		Vector2 shakeLeft = new Vector2(-20, 65);
 
 		gift.GetComponent<Animator2D>().StopAllAnimations().SetPosition(giftInitPosition);
 		// Ten shakes of 0.1 s run alongside a 1 s scale-down, whose end triggers OpenGift.
-		gift.GetComponent<Animator2D>().StartAnimation().MoveTo(vetor1, 0.05f).MoveTo(vetor2, 0.05f).RepeatTimes(10);
+		gift.GetComponent<Animator2D>().StartAnimation().MoveTo(shakeRight, 0.05f).MoveTo(shakeLeft, 0.05f).RepeatTimes(10);
 		gift.GetComponent<Animator2D>().StartAnimation().ScaleTo(0.9f, 1f).PerformAction(OpenGift);
 
 		if (videoGift) {

@@ -87,12 +87,12 @@ public class SettingsMenuController : MonoBehaviour {
         for (int i = 0; i < flagsCount; i++)
         {
             var flag = Instantiate(flagPrefab, scrollContent);
-            var ball = flag.GetComponent<BallShopInfo>();
+            var flagInfo = flag.GetComponent<BallShopInfo>();
             // The 132 spacing here must match the 132 used in UpdateContent, Update and Content
             // sizing, or snapping lands between flags.
-            ball.rTransform.anchoredPosition = new Vector2(firstFlagOffsetX + 132 * i, 0);
-            ball.rTransform.localScale = Vector3.one;
-            ball.ballImage.sprite = flagsSprites[i];
+            flagInfo.rTransform.anchoredPosition = new Vector2(firstFlagOffsetX + 132 * i, 0);
+            flagInfo.rTransform.localScale = Vector3.one;
+            flagInfo.ballImage.sprite = flagsSprites[i];
             flags[i] = flag;
         } // for
 
@@ -101,7 +101,7 @@ public class SettingsMenuController : MonoBehaviour {
 
     private void OnEnable()
     {
-        Log.Red("BallsShopController OnEnable");
+        Log.Red("SettingsMenuController OnEnable");
         // Start builds the flags, so they are null on the first enable, which comes before Start;
         // Start does its own UpdateContent.
         if (flags != null) {
@@ -122,25 +122,25 @@ public class SettingsMenuController : MonoBehaviour {
 
         // Each sprite array is indexed 0 for on and 1 for off. Notifications store an "on" flag
         // while the others store "disable", so the mapping is inverted for them.
-        int token = DataManager.Instance.soundDisable ? 1 : 0;
-        btnSoundImage.sprite = soundSprites[token];
+        int spriteIndex = DataManager.Instance.soundDisable ? 1 : 0;
+        btnSoundImage.sprite = soundSprites[spriteIndex];
 
-        token = DataManager.Instance.musicDisable ? 1 : 0;
-        btnMusicImage.sprite = musicSprites[token];
+        spriteIndex = DataManager.Instance.musicDisable ? 1 : 0;
+        btnMusicImage.sprite = musicSprites[spriteIndex];
 
-        token = DataManager.Instance.vibroDisable ? 1 : 0;
-        btnVibroImage.sprite = vibroSprites[token];
+        spriteIndex = DataManager.Instance.vibroDisable ? 1 : 0;
+        btnVibroImage.sprite = vibroSprites[spriteIndex];
 
-        token = DataManager.Instance.notificationsOn ? 0 : 1;
-        btnNotifImage.sprite = notifSprites[token];
+        spriteIndex = DataManager.Instance.notificationsOn ? 0 : 1;
+        btnNotifImage.sprite = notifSprites[spriteIndex];
 
         GetComponent<BaseMenuController>().Show();
     } // Show
 
     void NotificationChanged(bool value)
     {
-        int token = value ? 0 : 1;
-        btnNotifImage.sprite = notifSprites[token];
+        int spriteIndex = value ? 0 : 1;
+        btnNotifImage.sprite = notifSprites[spriteIndex];
     }
 
     private void UpdateContent()
@@ -190,7 +190,7 @@ public class SettingsMenuController : MonoBehaviour {
 
     public void ProcessDraggingState(bool value)
     {
-        Log.Green("BallsShopController DraggingChanged: " + value);
+        Log.Green("SettingsMenuController DraggingChanged: " + value);
         dragging = value;
 
         // Grabbing the row cancels any snap animation that would fight the drag.
@@ -206,14 +206,14 @@ public class SettingsMenuController : MonoBehaviour {
     /// </summary>
     private void ProcessDragging ()
     {
-        float edgeDistance = 10000;
+        float centerDistance = 10000;
         var activeIndex = -1;
         for (int i = 0; i < flags.Length; i++)
         {
             var x = Mathf.Abs(flags[i].transform.position.x);
-            if (x < edgeDistance)
+            if (x < centerDistance)
             {
-                edgeDistance = x;
+                centerDistance = x;
                 activeIndex = i;
             } // if
         } // for
@@ -279,22 +279,22 @@ public class SettingsMenuController : MonoBehaviour {
     public void BtnSettingsSoundPressed()
     {
         DataManager.Instance.soundDisable = !DataManager.Instance.soundDisable;
-        int token = DataManager.Instance.soundDisable ? 1 : 0;
-        btnSoundImage.sprite = soundSprites[token];
+        int spriteIndex = DataManager.Instance.soundDisable ? 1 : 0;
+        btnSoundImage.sprite = soundSprites[spriteIndex];
     } // BtnSettingsSoundPressed
 
     public void BtnSettingsMusicPressed()
     {
         DataManager.Instance.musicDisable = !DataManager.Instance.musicDisable;
-        int token = DataManager.Instance.musicDisable ? 1 : 0;
-        btnMusicImage.sprite = musicSprites[token];
+        int spriteIndex = DataManager.Instance.musicDisable ? 1 : 0;
+        btnMusicImage.sprite = musicSprites[spriteIndex];
     } // BtnSettingsMusicPressed
 
     public void BtnSettingsVibroPressed()
     {
         DataManager.Instance.vibroDisable = !DataManager.Instance.vibroDisable;
-        int token = DataManager.Instance.vibroDisable ? 1 : 0;
-        btnVibroImage.sprite = vibroSprites[token];
+        int spriteIndex = DataManager.Instance.vibroDisable ? 1 : 0;
+        btnVibroImage.sprite = vibroSprites[spriteIndex];
 
         if (DataManager.Instance.vibroDisable == false)
         {
@@ -314,8 +314,8 @@ public class SettingsMenuController : MonoBehaviour {
     public void BtnSettingsNotifPressed()
     {
         DataManager.Instance.notificationsOn = !DataManager.Instance.notificationsOn;
-        int token = DataManager.Instance.notificationsOn ? 0 : 1;
-        btnNotifImage.sprite = notifSprites[token];
+        int spriteIndex = DataManager.Instance.notificationsOn ? 0 : 1;
+        btnNotifImage.sprite = notifSprites[spriteIndex];
 
         // Only switching notifications on triggers registration; switching off does nothing
         // further here.
